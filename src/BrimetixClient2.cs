@@ -35,7 +35,7 @@ namespace CyroNix
     [Windows.Foundation.Metadata.MarshalingBehaviorAttribute(Windows.Foundation.Metadata.MarshalingType.Agile)]
 
     [Windows.Foundation.Metadata.VersionAttribute(16777216u)]
-    sealed class BrimetixClient2 : IDisposable, IBrimetixClientClass
+    public sealed class BrimetixClient2 : IDisposable, IBrimetixClientClass
     {
         /// <summary>
         /// Initial wait in milliseconds between status polls; RepairDataAsync raises it to 10000

@@ -1,5 +1,6 @@
 /*
- * Supplies the address parts for calls to the repair service: a fixed base address and relative
+ * Supplies the address parts for calls to the repair service: a fixed base address, or the
+ * CYRONIX_BASEURL environment variable where it is set, and relative
  * paths for uploading files, creating jobs, polling a job, fetching its results and downloading a
  * file's data.
  */
@@ -22,7 +23,7 @@ namespace CyroNix
 
     public static string BaseUrl
     {
-      get { return CYRONIX_BASEURL; }
+      get { return System.Environment.GetEnvironmentVariable("CYRONIX_BASEURL") ?? CYRONIX_BASEURL; }
     }
 
     public static string Files

@@ -16,7 +16,7 @@ namespace CyroNix
   /// Model file formats a stream can carry, with StreamNone for no format.
   /// </summary>
   [Version(16777216u)]
-  internal enum StreamFormat
+  public enum StreamFormat
   {
     StreamNone = 0,
     StreamStl = 1,
@@ -126,6 +126,16 @@ namespace CyroNix
   internal interface IBrimetixResultFactory {
     [Overload("CreateBrimetixResult1")] BrimetixResult CreateBrimetixResult(StatusDescription status);
     [Overload("CreateBrimetixResult2")] BrimetixResult CreateBrimetixResult(IRandomAccessStream repairedStream, ResultDescription description, StatusDescription status);
+  }
+
+  /// <summary>
+  /// Default interface of BrimetixResult; the result has no instance members beyond its
+  /// constructors and ToString.
+  /// </summary>
+  [Guid(3271592029u, 18011, 20733, 120, 46, 145, 33, 210, 93, 60, 7)]
+  [Version(16777216u)]
+  [ExclusiveTo(typeof(BrimetixResult))]
+  internal interface IBrimetixResultClass {
   }
 
   [MarshalingBehavior(MarshalingType.Agile)]

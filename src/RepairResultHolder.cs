@@ -22,7 +22,7 @@ namespace CyroNix
   [Threading(ThreadingModel.Both)]
   [Version(16777216u)]
   [Activatable(typeof(IBrimetixResultFactory), 16777216u)]
-  internal sealed class RepairResultHolder : IBrimetixResultClass
+  public sealed class RepairResultHolder : IBrimetixResultClass
     {
     // result real data
     private ResultDescription m_ResultDescription = new ResultDescription();
