@@ -86,8 +86,11 @@ namespace RepairService
                     JsonObject original = ModelMeasures.Measure(file.Name, fileId, file.Data);
                     string repairedId = Guid.NewGuid().ToString();
                     files[repairedId] = file;
+                    // The repaired file holds the same bytes, so it has the same measures under its own id.
+                    JsonObject repaired = original.DeepClone().AsObject();
+                    repaired["fileuuid"] = repairedId;
                     job["original"] = new JsonArray(original);
-                    job["repaired"] = new JsonArray(ModelMeasures.Measure(file.Name, repairedId, file.Data));
+                    job["repaired"] = new JsonArray(repaired);
                 }
                 catch (Exception e)
                 {

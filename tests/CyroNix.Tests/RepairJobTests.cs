@@ -40,9 +40,9 @@ namespace CyroNix.Tests
             return stream;
         }
 
-        private static Task<IRandomAccessStream> Cube(string extension)
+        private static byte[] Cube(string extension)
         {
-            return Model(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "cube" + extension)));
+            return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "cube" + extension));
         }
 
         private static void AssertCube(RepairResultHolder result)
@@ -62,21 +62,21 @@ namespace CyroNix.Tests
         [Fact]
         public async Task TokenClientRepairsStlAndClosing()
         {
-            byte[] upload = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "cube.stl"));
+            byte[] upload = Cube(".stl");
             var client = new BrimetixClient2("token");
             RepairResultHolder result = await client.RepairData(await Model(upload), StreamFormat.StreamStl);
             AssertCube(result);
             Assert.Equal((ulong)upload.Length, result.Stream.Size);
 
             client.Dispose();
-            await Assert.ThrowsAsync<ObjectDisposedException>(async () => await client.RepairData(await Cube(".stl"), StreamFormat.StreamStl));
+            await Assert.ThrowsAsync<ObjectDisposedException>(async () => await client.RepairData(await Model(upload), StreamFormat.StreamStl));
         }
 
         [Fact]
         public async Task UserPasswordClientRepairsObj()
         {
             using var client = new BrimetixClient2("user", "password");
-            AssertCube(await client.RepairData(await Cube(".obj"), StreamFormat.StreamObj));
+            AssertCube(await client.RepairData(await Model(Cube(".obj")), StreamFormat.StreamObj));
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace CyroNix.Tests
         {
             using (var client = new BrimetixClient2(""))
             {
-                RepairResultHolder unauthorized = await client.RepairData(await Cube(".stl"), StreamFormat.StreamStl);
+                RepairResultHolder unauthorized = await client.RepairData(await Model(Cube(".stl")), StreamFormat.StreamStl);
                 Assert.Equal(0, unauthorized.Status.success);
                 Assert.Equal(401, unauthorized.Status.httpstatus);
             }
@@ -100,20 +100,20 @@ namespace CyroNix.Tests
         public async Task OtherFormatIsRefused()
         {
             using var client = new BrimetixClient2("token");
-            await Assert.ThrowsAsync<ArgumentException>(async () => await client.RepairData(await Cube(".stl"), StreamFormat.StreamNone));
+            await Assert.ThrowsAsync<ArgumentException>(async () => await client.RepairData(await Model(Cube(".stl")), StreamFormat.StreamNone));
         }
 
         [Fact]
         public async Task CancelEndsRepairAndRearmedClientRepairs3mf()
         {
             using var client = new BrimetixClient2("token");
-            var running = client.RepairData(await Cube(".3mf"), StreamFormat.Stream3mf);
+            var running = client.RepairData(await Model(Cube(".3mf")), StreamFormat.Stream3mf);
             await Task.Delay(500);
             client.Cancel();
             Assert.Null(await running);
 
             client.SetCancelationToken();
-            AssertCube(await client.RepairData(await Cube(".3mf"), StreamFormat.Stream3mf));
+            AssertCube(await client.RepairData(await Model(Cube(".3mf")), StreamFormat.Stream3mf));
         }
     }
 }
