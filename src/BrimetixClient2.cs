@@ -250,9 +250,12 @@ namespace CyroNix
             // The whole model is read into memory from position 0, whatever the stream's current
             // position, because the same bytes are needed for both the hash and the request body.
             byte[] dataBuffer = new byte[size];
-            DataReader reader = new DataReader(streamData.GetInputStreamAt(0));
-            await reader.LoadAsync((uint)size);
-            reader.ReadBytes(dataBuffer);
+            // Disposing the reader closes the input stream it was given.
+            using (DataReader reader = new DataReader(streamData.GetInputStreamAt(0)))
+            {
+                await reader.LoadAsync((uint)size);
+                reader.ReadBytes(dataBuffer);
+            }
 
             // File MD5
             var hasher = HashAlgorithmProvider.OpenAlgorithm(HashAlgorithmNames.Md5);
@@ -266,7 +269,7 @@ namespace CyroNix
 
             // Data 
             ByteArrayContent content = new ByteArrayContent(dataBuffer);
-            content.Headers.Add("ContentType", "application/octet-stream");
+            content.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
             // The description and the file name are sent Base64-encoded, as the credentials are.
             content.Headers.Add("X-Description", GetBase64String("3DBuilder_Data"));
             content.Headers.Add("X-Filename", GenerateFilename(type));
@@ -314,7 +317,7 @@ namespace CyroNix
             jsonObject.Add("jobtype", JsonValue.CreateStringValue("REPAIR"));
             jsonObject.Add("jobparameter", JsonValue.CreateStringValue(fileID));
             var content = new StringContent(jsonObject.Stringify());
-            content.Headers.Add("ContentType", "application/json");
+            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             HttpResponseMessage response = await m_HttpClient.PostAsync(BrimetixEndPoints.Jobs, content, m_CancellationSource.Token);
             // Set status
             ret.status.httpstatus = (int)response.StatusCode;

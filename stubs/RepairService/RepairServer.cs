@@ -61,9 +61,12 @@ namespace RepairService
                 return Results.Json(new JsonObject { ["fileuuid"] = id }, statusCode: StatusCodes.Status201Created);
             });
 
-            // The client labels the body with a custom header, not Content-Type, so it is read as text.
             app.MapPost("/api/v101/jobs", async (HttpRequest request) =>
             {
+                if (!request.HasJsonContentType())
+                {
+                    return Results.StatusCode(StatusCodes.Status415UnsupportedMediaType);
+                }
                 JsonObject asked = JsonNode.Parse(await new StreamReader(request.Body).ReadToEndAsync()).AsObject();
                 string fileId = (string)asked["jobparameter"];
                 if ((string)asked["jobtype"] != "REPAIR")

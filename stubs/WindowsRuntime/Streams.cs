@@ -74,9 +74,9 @@ namespace Windows.Storage.Streams
 
     /// <summary>
     /// LoadAsync reads up to the asked count from the input stream; ReadBytes takes loaded bytes
-    /// in order and refuses to read past what was loaded.
+    /// in order and refuses to read past what was loaded; Dispose closes the input stream.
     /// </summary>
-    public sealed class DataReader
+    public sealed class DataReader : IDisposable
     {
         private readonly Stream m_Source;
         private readonly Queue<byte> m_Loaded = new Queue<byte>();
@@ -112,6 +112,11 @@ namespace Windows.Storage.Streams
                 m_Loaded.Enqueue(bytes[i]);
             }
             return (uint)read;
+        }
+
+        public void Dispose()
+        {
+            m_Source.Dispose();
         }
     }
 }
