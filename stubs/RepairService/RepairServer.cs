@@ -61,13 +61,9 @@ namespace RepairService
                 return Results.Json(new JsonObject { ["fileuuid"] = id }, statusCode: StatusCodes.Status201Created);
             });
 
-            app.MapPost("/api/v101/jobs", async (HttpRequest request) =>
+            // Binding the body refuses one that is not labelled JSON with 415.
+            app.MapPost("/api/v101/jobs", (JsonObject asked) =>
             {
-                if (!request.HasJsonContentType())
-                {
-                    return Results.StatusCode(StatusCodes.Status415UnsupportedMediaType);
-                }
-                JsonObject asked = JsonNode.Parse(await new StreamReader(request.Body).ReadToEndAsync()).AsObject();
                 string fileId = (string)asked["jobparameter"];
                 if ((string)asked["jobtype"] != "REPAIR")
                 {
