@@ -65,8 +65,8 @@ namespace CyroNix
         #region PUBLIC METHODS
 
         // /// <summary>   Initializes a new instance of the BrimetixClient2 class.   </summary>
-        // /// <parameternhname="user">        The user.   </parameter>
-        // /// <parameternhname="password">    The password.  </parameter>
+        // /// <param name="user">        The user.   </param>
+        // /// <param name="password">    The password.  </param>
         public BrimetixClient2([In] string user, [In] string password)
         {
             // Both constructors build the client the same way; this one joins a fixed prefix, the
@@ -79,7 +79,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Initializes a new instance of the BrimetixClient2 class.   </summary>
-        // /// <parameternhname="token">   The token.  </parameter>
+        // /// <param name="token">   The token.  </param>
         public BrimetixClient2([In] string token)
         {
             m_HttpClient = new HttpClient { BaseAddress = new Uri(BrimetixEndPoints.BaseUrl) };
@@ -100,8 +100,8 @@ namespace CyroNix
         #region METHODS
 
         // /// <summary>   Repair data.   </summary>
-        // /// <parameternhname="streamData">  Information describing the stream. </parameter>
-        // /// <parameternhname="type">        The type.  </parameter>
+        // /// <param name="streamData">  Information describing the stream. </param>
+        // /// <param name="type">        The type.  </param>
         // ///
         // /// <returns>   An asynchronous result that yields a RepairResultHolder.  </returns>
         public IAsyncOperation<RepairResultHolder> RepairData(IRandomAccessStream streamData, StreamFormat type)
@@ -112,8 +112,8 @@ namespace CyroNix
         }
 
         // /// <summary>   Repair data.   </summary>
-        // /// <parameternhname="streamData">  Information describing the stream. </parameter>
-        // /// <parameternhname="type">        The type.  </parameter>
+        // /// <param name="streamData">  Information describing the stream. </param>
+        // /// <param name="type">        The type.  </param>
         // ///
         // /// <returns>   A RepairResultHolder.  </returns>
         async Task<RepairResultHolder> RepairDataAsync(IRandomAccessStream streamData, StreamFormat type)
@@ -236,8 +236,8 @@ namespace CyroNix
         }
 
         // /// <summary>   Upload data.   </summary>
-        // /// <parameternhname="streamData">  Information describing the stream. </parameter>
-        // /// <parameternhname="type">        The type.  </parameter>
+        // /// <param name="streamData">  Information describing the stream. </param>
+        // /// <param name="type">        The type.  </param>
         // ///
         // /// <returns>   A StringResult.  </returns>
         async Task<StringResult> UploadData(IRandomAccessStream streamData, StreamFormat type)
@@ -305,7 +305,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Run a job.   </summary>
-        // /// <parameternhname="fileID">  Identifier for the file. </parameter>
+        // /// <param name="fileID">  Identifier for the file. </param>
         // ///
         // /// <returns>   A StringResult.  </returns>
         async Task<StringResult> RunJob(string fileID)
@@ -344,7 +344,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Retreive job status.   </summary>
-        // /// <parameternhname="jobID">   Identifier for the job.  </parameter>
+        // /// <param name="jobID">   Identifier for the job.  </param>
         // ///
         // /// <returns>   A StringResult holding the job status.  </returns>
         async Task<StringResult> RetreiveJobStatus(string jobID)
@@ -383,7 +383,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Retreive job result.   </summary>
-        // /// <parameternhname="jobID">   Identifier for the job.  </parameter>
+        // /// <param name="jobID">   Identifier for the job.  </param>
         // ///
         // /// <returns>   A JobResult.  </returns>
         async Task<JobResult> RetreiveJobResult(string jobID)
@@ -409,7 +409,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Download file.   </summary>
-        // /// <parameternhname="fileID">  Identifier for the file. </parameter>
+        // /// <param name="fileID">  Identifier for the file. </param>
         // ///
         // /// <returns>   A BufferResult.  </returns>
         async Task<BufferResult> DownloadFile(string fileID)
@@ -446,7 +446,7 @@ namespace CyroNix
         #region STATIC_METHODS
 
         // /// <summary>   Base 64 string.   </summary>
-        // /// <parameternhname="input">   The input.  </parameter>
+        // /// <param name="input">   The input.  </param>
         // ///
         // /// <returns>   A string.  </returns>
         static string GetBase64String(string input)
@@ -458,7 +458,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Generates a filename.   </summary>
-        // /// <parameternhname="type">    The type.  </parameter>
+        // /// <param name="type">    The type.  </param>
         // ///
         // /// <returns>   The filename.   </returns>
         static string GenerateFilename(StreamFormat type)
@@ -485,8 +485,8 @@ namespace CyroNix
         }
 
         // /// <summary>   Parses a json value.   </summary>
-        // /// <parameternhname="response">    The response.   </parameter>
-        // /// <parameternhname="valueID">     Identifier for the value.  </parameter>
+        // /// <param name="response">    The response.   </param>
+        // /// <param name="valueID">     Identifier for the value.  </param>
         // ///
         // /// <returns>   The value.   </returns>
         static string ParseJsonValue(Stream response, string valueID)
@@ -512,7 +512,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Parses the json job.   </summary>
-        // /// <parameternhname="response">    The response.   </parameter>
+        // /// <param name="response">    The response.   </param>
         // ///
         // /// <returns>   A JobDescription.    </returns>
         static JobDescription ParseJsonJob(Stream response)
@@ -536,7 +536,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Parses a JSON results response.   </summary>
-        // /// <parameternhname="response">    The response.   </parameter>
+        // /// <param name="response">    The response.   </param>
         // ///
         // /// <returns>   The parsed JSON results response.    </returns>
         static ResultDescription ParseJsonResultsResponse(Stream response)
@@ -575,7 +575,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Parses an object description.   </summary>
-        // /// <parameternhname="result">  The result.  </parameter>
+        // /// <param name="result">  The result.  </param>
         // ///
         // /// <returns>   The parsed object description.   </returns>
         static ObjectDescription ParseObjectDescription(JsonObject result)
@@ -611,7 +611,7 @@ namespace CyroNix
         }
 
         // /// <summary>   Parse job description.   </summary>
-        // /// <parameternhname="result">  The result.  </parameter>
+        // /// <param name="result">  The result.  </param>
         // ///
         // /// <returns>   A JobDescription.    </returns>
         static JobDescription ParseJobDescription(JsonObject result)
